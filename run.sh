@@ -26,3 +26,33 @@ if [ "$mode" = test ]; then
     MAILDIR=$PWD/$mail dotnet test tests/FedrampService.Tests --no-build
     exit
 fi
+mkdir -p data/nginx
+cat > data/nginx/nginx.conf <<CONF
+daemon off;
+master_process off;
+pid $PWD/data/nginx/nginx.pid;
+error_log $PWD/data/nginx/error.log;
+events {}
+http {
+    access_log $PWD/data/nginx/access.log;
+    client_body_temp_path $PWD/data/nginx/body;
+    fastcgi_temp_path $PWD/data/nginx/fastcgi;
+    proxy_temp_path $PWD/data/nginx/proxy;
+    uwsgi_temp_path $PWD/data/nginx/uwsgi;
+    scgi_temp_path $PWD/data/nginx/scgi;
+    server {
+        listen 127.0.0.1:8080;
+        root $PWD/src/FedrampService;
+        location / {
+            include /etc/nginx/fastcgi_params;
+            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+            fastcgi_param PATH_INFO "";
+            fastcgi_pass 127.0.0.1:9000;
+        }
+    }
+}
+CONF
+fastcgi-mono-server4 /applications=/:"$PWD/src/FedrampService" /socket=tcp:127.0.0.1:9000 &
+nginx -c "$PWD/data/nginx/nginx.conf" &
+echo "FedrampService on http://127.0.0.1:8080/FedrampService.svc (database $db, mails in $mail/new); Ctrl-C stops it"
+wait

@@ -443,7 +443,7 @@ namespace Model
                     {
                         j++;
                         sb.Append(j.ToString() + ") Login ID:- " + userreasontemp.LoginId + " <br/> ");
-                        sb.Append("Reason:- The " + userreasontemp.LoginId + " is a temporary user and was added in our OPTIAM system at 12/26/2017 12:00:00 AM which exceeds the temporary time limit ( i.e. " + userDisPeriod.ToString() + " minutes). Hence " + userreasontemp.LoginId + " has been disabled. <br/><br/>");
+                        sb.Append("Reason:- The " + userreasontemp.LoginId + " is a temporary user and was added in our OPTIAM system at " + userreasontemp.LastUpdateDateTimeString + " which exceeds the temporary time limit ( i.e. " + userDisPeriod.ToString() + " minutes). Hence " + userreasontemp.LoginId + " has been disabled. <br/><br/>");
                     }
                     sb.Append("<br/><br/>");
                 }
@@ -459,7 +459,7 @@ namespace Model
                     {
                         j++;
                         sb.Append(j.ToString() + ") Login ID:- " + userreasonper.LoginId + " <br/> ");
-                        sb.Append("Reason:- The " + userreasonper.LoginId + " is a permanent user and was added OPTIAM at 12/26/2017 12:00:00 AM and he/she has not been logged in since then . So we have taken the create_date (ie. the date of User being added to the system) which exceeds the permanent time limit (i.e. " + permanentUserDPT.ToString() + " minutes). Hence " + userreasonper.LoginId + " has been disabled. <br/><br/> ");
+                        sb.Append("Reason:- The " + userreasonper.LoginId + " is a permanent user and was added OPTIAM at " + userreasonper.LastUpdateDateTimeString + " and he/she has not been logged in since then . So we have taken the create_date (ie. the date of User being added to the system) which exceeds the permanent time limit (i.e. " + permanentUserDPT.ToString() + " minutes). Hence " + userreasonper.LoginId + " has been disabled. <br/><br/> ");
                     }
                     sb.Append("<br/> <br/> ");
                 }
@@ -484,7 +484,7 @@ namespace Model
                 AlternateView htmlView = AlternateView.CreateAlternateViewFromString(content, null, "text/html");
 
                 string basePath = AppDomain.CurrentDomain.BaseDirectory;
-                Image img = Image.FromFile(basePath + @"\resource\HECMLogoxl.png");
+                Image img = Image.FromFile(Path.Combine(basePath, "resource", "HECMLogoxl.png"));
                 ImageConverter converter = new ImageConverter();
                 byte[] bytes = (byte[])converter.ConvertTo(img, typeof(byte[]));
                 var stream = new MemoryStream(bytes);
@@ -589,7 +589,7 @@ namespace Model
                 AlternateView htmlView = AlternateView.CreateAlternateViewFromString(content, null, "text/html");
 
                 string basePath = AppDomain.CurrentDomain.BaseDirectory;
-                Image img = Image.FromFile(basePath + @"\resource\HECMLogoxl.png");
+                Image img = Image.FromFile(Path.Combine(basePath, "resource", "HECMLogoxl.png"));
                 ImageConverter converter = new ImageConverter();
                 byte[] bytes = (byte[])converter.ConvertTo(img, typeof(byte[]));
                 var stream = new MemoryStream(bytes);

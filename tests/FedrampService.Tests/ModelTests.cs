@@ -23,12 +23,16 @@ namespace FedrampService.Tests
         [Fact]
         public void SettingsLookupsReturnTheTimeSpentRow()
         {
-            Assert.Equal(1440, userModel.GetUserDisableTime());
-            Assert.Equal(43200, userModel.GetPermanentUserDisableTime());
-            Assert.Equal(0, userModel.GetWakeUpTime());
-            Assert.Equal(60, userModel.GetSleepTime());
-            Assert.Equal("FedrampService.log", userModel.GetLogFileName());
-            Assert.Equal(new DateTime(2026, 1, 1), userModel.GetLastUpdateDataTime());
+            Db.Scalar("UPDATE TIME_SPENT SET TEMPORARY_USER_DISABLE_TIME = 120, REGULAR_USER_DISABLE_TIME = 4320, WAKE_UP_TIME = 5, SLEEP_TIME = 30, " +
+                      "LOG_FILE_NAME = 'fedramp.log', FEDRAMP_LAST_UPDATE_DATETIME_STAMP = @p0, IS_MAIL_SEND = 'N'", new DateTime(2026, 1, 2, 3, 4, 5));
+            Assert.Equal(120, userModel.GetUserDisableTime());
+            Assert.Equal(4320, userModel.GetPermanentUserDisableTime());
+            Assert.Equal(5, userModel.GetWakeUpTime());
+            Assert.Equal(30, userModel.GetSleepTime());
+            Assert.Equal("fedramp.log", userModel.GetLogFileName());
+            Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5), userModel.GetLastUpdateDataTime());
+            Assert.False(userModel.GetIsMailSendValue());
+            Db.Scalar("UPDATE TIME_SPENT SET IS_MAIL_SEND = 'Y'");
             Assert.True(userModel.GetIsMailSendValue());
             Assert.InRange(userModel.GetTimeDiff(DateTime.Now.AddMinutes(-90)).TotalMinutes, 90, 91);
         }
@@ -135,7 +139,7 @@ namespace FedrampService.Tests
         {
             Assert.Throws<DatabaseException>(() => userModel.ExecuteUpdate("UPDATE NO_SUCH_TABLE SET X = 1"));
             Assert.Throws<DatabaseException>(() => userModel.ExecuteQueryObject("SELECT * FROM NO_SUCH_TABLE", new ServiceStatusTableRowMapper()));
-            Assert.Equal(60, userModel.GetSleepTime());
+            Assert.Equal(1, userModel.ExecuteUpdate("UPDATE TIME_SPENT SET WAKE_UP_TIME = WAKE_UP_TIME"));
         }
     }
 }
