@@ -280,7 +280,7 @@ namespace Model
         public void DisableUser(String loginId)
         {
             log.Debug("UserModel DisableUser() Start");
-            string sql = "Update USER_MASTER set Status='Disable', Last_Update_DateTime_Stamp= '" + DateTime.Now.ToString() + "' where LOGIN_ID=" + SQLUtility.getString(loginId);
+            string sql = "Update USER_MASTER set Status='Disable', Last_Update_DateTime_Stamp= " + SQLUtility.getDateTime(DateTime.Now) + " where LOGIN_ID=" + SQLUtility.getString(loginId);
             ExecuteUpdate(sql);
             log.Debug("UserModel DisableUser() End");
         }
@@ -490,15 +490,22 @@ namespace Model
                 var stream = new MemoryStream(bytes);
                 LinkedResource image = new LinkedResource(stream);
                 image.ContentId = "myImageID";
-                image.ContentType.MediaType = "image/jpeg";
+                image.ContentType.MediaType = "image/png";
                 image.TransferEncoding = System.Net.Mime.TransferEncoding.Base64;
                 htmlView.LinkedResources.Add(image);
                 mail.AlternateViews.Add(htmlView);
                 mail.BodyEncoding = System.Text.Encoding.UTF8;
                 mail.DeliveryNotificationOptions = DeliveryNotificationOptions.OnFailure;
                 string userEmailId = string.Join(", ", receiverList);
-                smtp.Send(mail);
-                smtp.Dispose();
+                try
+                {
+                    smtp.Send(mail);
+                }
+                finally
+                {
+                    smtp.Dispose();
+                    mail.Dispose();
+                }
                 emailModel.SaveSentEmailWithEmailId("User Notification", mail.Subject, userEmailId, "service.admin@notify.example", "Fedramp Service", DateTime.Now, DateTime.Now);
             }
             catch (Exception emailException)
@@ -595,14 +602,21 @@ namespace Model
                 var stream = new MemoryStream(bytes);
                 LinkedResource image = new LinkedResource(stream);
                 image.ContentId = "myImageID";
-                image.ContentType.MediaType = "image/jpeg";
+                image.ContentType.MediaType = "image/png";
                 image.TransferEncoding = System.Net.Mime.TransferEncoding.Base64;
                 htmlView.LinkedResources.Add(image);
                 mail.AlternateViews.Add(htmlView);
                 mail.BodyEncoding = System.Text.Encoding.UTF8;
                 mail.DeliveryNotificationOptions = DeliveryNotificationOptions.OnFailure;
-                smtp.Send(mail);
-                smtp.Dispose();
+                try
+                {
+                    smtp.Send(mail);
+                }
+                finally
+                {
+                    smtp.Dispose();
+                    mail.Dispose();
+                }
                 emailModel.SaveSentEmailWithEmailId("User Notification", mail.Subject, UserDetail.EmailId, "service.admin@notify.example", "Fedramp Service", DateTime.Now, DateTime.Now);
                 log.Info("UserModel SendInfoMailServicetoUsers method is End.");
 
