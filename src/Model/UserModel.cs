@@ -467,7 +467,7 @@ namespace Model
                 {
                     List<UserDTO> RegUserReason = null;
                     sb.Append("<b> Following permanent user disabled :-</b> <br/><br/> ");
-                    int regTempUser = GetPermanentUserDisableTime();
+                    int permanentUserDisPeriod = GetPermanentUserDisableTime();
                     RegUserReason = (List<UserDTO>)DisabledDetail["RegUserWithCreateTime"];
                     int j = 0;
                     foreach (UserDTO userreasonper in RegUserReason)
@@ -475,7 +475,7 @@ namespace Model
                         j++;
                         sb.Append(j.ToString() + ") Login ID:- " + userreasonper.LoginId + " <br/> ");
                         sb.Append("Reason:- The " + userreasonper.LoginId + " is a permanent user and last login time of " + userreasonper.LoginId
-                            + " (" +userreasonper.LastUpdateDateTimeString  + ") in our OPTIAM system exceeds the permanent time limit (i.e. " + regTempUser.ToString() + " minutes). Hence " + userreasonper.LoginId + " has been disabled. <br/><br/> ");
+                            + " (" +userreasonper.LastUpdateDateTimeString  + ") in our OPTIAM system exceeds the permanent time limit (i.e. " + permanentUserDisPeriod.ToString() + " minutes). Hence " + userreasonper.LoginId + " has been disabled. <br/><br/> ");
                     }
                     sb.Append("<br/><br/>");
                 }
@@ -531,10 +531,10 @@ namespace Model
             strbodyMesg.Append("<a href= '" + eDto.Url + "' target='_blank'>View Now</a></td></tr><tr>");
             strbodyMesg.Append("</tr> <tr><td style='text-align:left;padding-top:0px'> <br>Thank you,<br>OPTIAM Customer Service<br>");
             strbodyMesg.Append("<a href='mailTo:" + eDto.EmailAddress + "' target='_blank'>" + eDto.EmailAddress + "</a>");
-            DateTime a = System.DateTime.Now;
-            string strOutput = a.ToString("MMMM");
-            string time = a.ToString("hh:mm tt");
-            strbodyMesg.Append("</td></tr></tbody></table><p style='font-size:12px'><br><br>This email was sent on " + a.DayOfWeek.ToString() + " " + strOutput + " " + a.Day.ToString() + ", " + a.Year.ToString() + " @ " + time + " EST");
+            DateTime now = DateTime.Now;
+            string monthName = now.ToString("MMMM");
+            string time = now.ToString("hh:mm tt");
+            strbodyMesg.Append("</td></tr></tbody></table><p style='font-size:12px'><br><br>This email was sent on " + now.DayOfWeek.ToString() + " " + monthName + " " + now.Day.ToString() + ", " + now.Year.ToString() + " @ " + time + " EST");
             strbodyMesg.Append("</p><br>This message is intended for designated recipients only.  If you have received this message in error, please delete the original and all copies and notify the sender immediately.  Federal law prohibits the disclosure or other use of this information.<br><br><br>");
             strbodyMesg.Append("<p style='text-align:center;margin:auto;padding:10px 20px 10px;border-top:1px solid #c2c2c2;font-size:12px;background:#efefef;color:#777'>This notification email was sent from an authorized system");
             strbodyMesg.Append("<br>QUESTIONS? <a href='tel:" + eDto.PhoneNo + "' value='" + eDto.PhoneNo + "' target='_blank'>" + eDto.PhoneNo + "</a></p>");
@@ -557,9 +557,9 @@ namespace Model
                     while (Reader.Read())
                     {
 
-                        dto.Url = ValidationUtility.ToString(Reader["URL"].ToString());
-                        dto.PhoneNo = ValidationUtility.ToString(Reader["PHONE_NO"].ToString());
-                        dto.EmailAddress = ValidationUtility.ToString(Reader["EMAIL_ADDRESS"].ToString());
+                        dto.Url = ValidationUtility.ToString(Reader["URL"]);
+                        dto.PhoneNo = ValidationUtility.ToString(Reader["PHONE_NO"]);
+                        dto.EmailAddress = ValidationUtility.ToString(Reader["EMAIL_ADDRESS"]);
                     }
                 }
             }
@@ -645,8 +645,7 @@ namespace Model
             try { 
                     if (DisabledDetail.ContainsKey("TempUser") )
                         {
-                            List<UserDTO> tempUserReason = new List<UserDTO>();
-                            tempUserReason = (List<UserDTO>)DisabledDetail["TempUser"];
+                            List<UserDTO> tempUserReason = (List<UserDTO>)DisabledDetail["TempUser"];
                             int userDisPeriod = GetUserDisableTime();
                             foreach (UserDTO userreasontemp in tempUserReason)
                             {
@@ -655,23 +654,20 @@ namespace Model
                         }
                     if (DisabledDetail.ContainsKey("RegUserWithLastUpdateTime"))
                         {
-                            List<UserDTO> RegUserReason = new List<UserDTO>();
-                            RegUserReason = (List<UserDTO>)DisabledDetail["RegUserWithLastUpdateTime"];
-                            int regTempUser = GetPermanentUserDisableTime();
+                            List<UserDTO> RegUserReason = (List<UserDTO>)DisabledDetail["RegUserWithLastUpdateTime"];
+                            int permanentUserDisPeriod = GetPermanentUserDisableTime();
                             foreach (UserDTO userreasonreg in RegUserReason)
                             {
-                                SendInfoMailServicetoUsers(userreasonreg, "Permanent", regTempUser);
+                                SendInfoMailServicetoUsers(userreasonreg, "Permanent", permanentUserDisPeriod);
                             }
                         }
                         if (DisabledDetail.ContainsKey("RegUserWithCreateTime"))
                         {
-                            StringBuilder sb = new StringBuilder();
-                             List<UserDTO> RegUserReason = new List<UserDTO>();
-                            int regTempUser = GetPermanentUserDisableTime();
-                            RegUserReason = (List<UserDTO>)DisabledDetail["RegUserWithCreateTime"];
+                            int permanentUserDisPeriod = GetPermanentUserDisableTime();
+                            List<UserDTO> RegUserReason = (List<UserDTO>)DisabledDetail["RegUserWithCreateTime"];
                             foreach (UserDTO userreasonreg in RegUserReason)
                             {
-                                SendInfoMailServicetoUsers(userreasonreg, "Permanent", regTempUser);
+                                SendInfoMailServicetoUsers(userreasonreg, "Permanent", permanentUserDisPeriod);
                             }
                         }
 
@@ -699,7 +695,7 @@ namespace Model
         {
             log.Info("UserModel DeleteWebServiceStatus method is Start.");
             string sql = "delete from GL_FEDRAMP_SERVICE_LOG where CREATE_DATEtIME_STAMP < " + SQLUtility.getDateTime(previousDate);
-            int deleteStatus = this.ExecuteUpdate(sql);
+            this.ExecuteUpdate(sql);
             log.Info("UserModel DeleteWebServiceStatus method is End.");
         }
         /// <summary>
