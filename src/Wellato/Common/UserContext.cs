@@ -134,8 +134,7 @@ namespace Wellato.Common
             // ContextPath is joined to file names with no separator added, so it must end in a
             // path separator, e.g. "C:\\app\\" + "system.ini".
             contextPath = ctxPath;
-            string v = this.ContextPath + "system.ini";
-            property = new WellatoPropertyReader(v);
+            property = new WellatoPropertyReader(this.ContextPath + "system.ini");
             // The connection string is read once at construction; later changes to the ini file
             // are not picked up here.
             DBConnectionString = property.GetValue("db.connection.string");
@@ -152,8 +151,7 @@ namespace Wellato.Common
         public UserContext(string ctxPath, string iniFile)
         {
             contextPath = ctxPath;
-            string v = this.ContextPath + iniFile;
-            property = new WellatoPropertyReader(v);
+            property = new WellatoPropertyReader(this.ContextPath + iniFile);
             DBConnectionString = property.GetValue("db.connection.string");
         }
         /// <summary>
@@ -206,7 +204,7 @@ namespace Wellato.Common
         /// </summary>
         public string GetWorkFolder()
         {
-            return contextPath + "work"; ;
+            return contextPath + "work";
         }
 
         /// <summary>
@@ -231,10 +229,9 @@ namespace Wellato.Common
                 // makes the constructor throw, and the catch below discards that.
                 using (StreamWriter sw = new StreamWriter(GetLogFolder() + "\\Web_Client_Error.log", true))
                 {
-                    DateTime dateTime =DateTime.Now ;
                     // DateTime.Now is turned into text with the current culture, so the stamp
                     // format changes with machine settings.
-                    sw.WriteLine(dateTime + ":" + message);
+                    sw.WriteLine(DateTime.Now + ":" + message);
                     sw.Close();
                 }
             }
